@@ -1,0 +1,209 @@
+using System;
+using System.Drawing;
+using System.IO;
+
+[Serializable]
+public class LcdChar
+{
+    public bool User { get; set; }
+    public Point DubAddr { get; set; }
+    public bool[, ] Dots { get; set; }
+    public char Symbol { get; set; }
+
+    public LcdChar()
+    {
+        User = false;
+        DubAddr = new Point(-1);
+        Symbol = '\0';
+        Dots = new bool[5, 8];
+        for (int i = 0; i < 5; i++)
+        {
+            for (int j = 0; j < 8; j++)
+            {
+                Dots[i, j] = false;
+            }
+        }
+    }
+
+    public void SetDots(bool[, ] dots)
+    {
+        Dots = (bool[, ])dots.Clone();
+    }
+
+    public bool[, ] GetDots()
+    {
+        return (bool[, ])Dots.Clone();
+    }
+}
+
+[Serializable]
+public class LcdFont
+{
+    public string Version { get; set; }
+    public LcdChar[, ] Chars { get; set; }
+    public string FontName { get; set; }
+    public string Comment { get; set; }
+    public MemoryStream PdfDatasheet { get; set; }
+
+
+    public LcdFont()
+    {
+        Version = "0.0.1";
+        FontName = " ";
+        Comment = " "; 
+        PdfDatasheet = new MemoryStream();
+        Chars = new LcdChar[16, 16];
+        for (int i = 0; i < 16; i++)
+        {
+            for (int j = 0; j < 16; j++)
+            {
+                Chars[i, j] = new LcdChar();
+            }
+        }
+    }
+
+    public bool SaveToStream(MemoryStream name)
+    {
+        try
+        {
+            BinaryWriter br = new BinaryWriter(name);
+            br.Write(Version);
+            for (int i = 0; i < 16; i++)
+            {
+                for (int j = 0; j < 16; j++)
+                {
+                    br.Write(Chars[i, j].User);
+                    br.Write(Chars[i, j].DubAddr.X);
+                    br.Write(Chars[i, j].DubAddr.Y);
+                    br.Write(Chars[i, j].Symbol);
+                    for (int x = 0; x < 5; x++)
+                    {
+                        for (int y = 0; y < 8; y++)
+                        {
+                            br.Write(Chars[i, j].Dots[x, y]);
+                        }
+                    }
+                }
+            }
+            if (FontName.Length < 1)
+            {
+                FontName = " ";
+            }
+            br.Write(FontName);
+            if (Comment.Length < 1)
+            {
+                Comment = " ";
+            }
+            br.Write(Comment);
+            if (PdfDatasheet.Length > 0)
+            {
+                byte[] pdf_byte = PdfDatasheet.ToArray();
+                br.Write(pdf_byte.Length);
+                br.Write(pdf_byte, 0, pdf_byte.Length);
+            }
+            else
+            {
+                br.Write(0);
+            }
+            br.Close();
+            return true;
+        }
+        catch
+        {
+        }
+        return false;
+    }
+
+    public bool SaveToFile(string fileName)
+    {
+        if (fileName == string.Empty)
+        {
+            return false;
+        }
+        MemoryStream mStream = new MemoryStream();
+        if (SaveToStream(mStream))
+        {
+            try
+            {
+                FileStream wrFile = new FileStream(fileName, FileMode.Create, FileAccess.Write);
+                byte[] bytes = mStream.ToArray();
+                wrFile.Write(bytes, 0, bytes.Length);
+                wrFile.Close();
+                mStream.Close();
+                return true;
+            }
+            catch
+            {
+            }
+        }
+        return false;
+    }
+
+    public bool ReadFromStream(MemoryStream name)
+    {
+        try
+        {
+            BinaryReader reader = new BinaryReader(name);
+            reader.BaseStream.Position = 0;
+            Version = reader.ReadString();
+            for (int i = 0; i < 16; i++)
+            {
+                for (int j = 0; j < 16; j++)
+                {
+                    Chars[i, j].User = reader.ReadBoolean();
+                    int x = reader.ReadInt32();
+                    int y = reader.ReadInt32();
+                    Chars[i, j].DubAddr = new Point(x, y);
+                    Chars[i, j].Symbol = reader.ReadChar();
+                    for (x = 0; x < 5; x++)
+                    {
+                        for (y = 0; y < 8; y++)
+                        {
+                            Chars[i, j].Dots[x, y] = reader.ReadBoolean();
+                        }
+                    }
+                }
+            }
+            FontName = reader.ReadString();
+            Comment = reader.ReadString();
+            int length = reader.ReadInt32();
+            if (length > 0)
+            {
+                byte[] pdf_byte = reader.ReadBytes(length);
+                PdfDatasheet.Write(pdf_byte, 0, length);
+            }
+            reader.Close();
+            return true;
+        }
+        catch 
+        {
+            return false;
+        }
+    }
+
+    public bool ReadFromFile(string fileName)
+    {
+        if (fileName == string.Empty)
+        {
+            return false;
+        }
+        try
+        {
+            FileStream rdFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+            MemoryStream mStream = new MemoryStream();
+            byte[] bytes = new byte[rdFile.Length];
+            rdFile.Read(bytes, 0, (int)rdFile.Length);
+            mStream.Write(bytes, 0, (int)rdFile.Length);
+            if (ReadFromStream(mStream))
+            {
+                rdFile.Close();
+                mStream.Close();
+                return true;
+            }
+        }
+        catch
+        {
+        }            
+        return false;
+    }
+}
