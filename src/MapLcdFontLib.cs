@@ -167,6 +167,7 @@ public class LcdFont
             FontName = reader.ReadString();
             Comment = reader.ReadString();
             int length = reader.ReadInt32();
+            PdfDatasheet.SetLength(0);
             if (length > 0)
             {
                 byte[] pdf_byte = reader.ReadBytes(length);

@@ -57,7 +57,7 @@ namespace MapLcdFont.Tests
 
             LcdFont read = new LcdFont();
             Assert.True(read.ReadFromFile(file));
-            File.Delete(file);
+            Assert.True(read.ReadFromFile(file));
             Assert.True(read.Chars[1, 2].User);
             Assert.False(read.Chars[2, 1].User);
             Assert.Equal(new Point(3, 4), read.Chars[1, 2].DubAddr);
@@ -69,6 +69,12 @@ namespace MapLcdFont.Tests
             Assert.Equal("HD44780", read.FontName);
             Assert.Equal("A00", read.Comment);
             Assert.Equal(new byte[] { 37, 80, 68, 70 }, read.PdfDatasheet.ToArray());
+
+            // A font with no datasheet, loaded over one that has one, drops it.
+            Assert.True(new LcdFont().SaveToFile(file));
+            Assert.True(read.ReadFromFile(file));
+            File.Delete(file);
+            Assert.Equal(0, read.PdfDatasheet.Length);
         }
 
         [Fact]
