@@ -57,6 +57,7 @@ namespace MapLcdFont.Tests
 
             LcdFont read = new LcdFont();
             Assert.True(read.ReadFromFile(file));
+            // A second load replaces what the first one read, datasheet included.
             Assert.True(read.ReadFromFile(file));
             Assert.True(read.Chars[1, 2].User);
             Assert.False(read.Chars[2, 1].User);
