@@ -62,25 +62,25 @@ public class LcdFont
         }
     }
 
-    public bool SaveToStream(MemoryStream name)
+    public bool SaveToStream(MemoryStream stream)
     {
         try
         {
-            BinaryWriter br = new BinaryWriter(name);
-            br.Write(Version);
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write(Version);
             for (int i = 0; i < 16; i++)
             {
                 for (int j = 0; j < 16; j++)
                 {
-                    br.Write(Chars[i, j].User);
-                    br.Write(Chars[i, j].DubAddr.X);
-                    br.Write(Chars[i, j].DubAddr.Y);
-                    br.Write(Chars[i, j].Symbol);
+                    writer.Write(Chars[i, j].User);
+                    writer.Write(Chars[i, j].DubAddr.X);
+                    writer.Write(Chars[i, j].DubAddr.Y);
+                    writer.Write(Chars[i, j].Symbol);
                     for (int x = 0; x < 5; x++)
                     {
                         for (int y = 0; y < 8; y++)
                         {
-                            br.Write(Chars[i, j].Dots[x, y]);
+                            writer.Write(Chars[i, j].Dots[x, y]);
                         }
                     }
                 }
@@ -89,23 +89,23 @@ public class LcdFont
             {
                 FontName = " ";
             }
-            br.Write(FontName);
+            writer.Write(FontName);
             if (Comment.Length < 1)
             {
                 Comment = " ";
             }
-            br.Write(Comment);
+            writer.Write(Comment);
             if (PdfDatasheet.Length > 0)
             {
                 byte[] pdf_byte = PdfDatasheet.ToArray();
-                br.Write(pdf_byte.Length);
-                br.Write(pdf_byte, 0, pdf_byte.Length);
+                writer.Write(pdf_byte.Length);
+                writer.Write(pdf_byte, 0, pdf_byte.Length);
             }
             else
             {
-                br.Write(0);
+                writer.Write(0);
             }
-            br.Close();
+            writer.Close();
             return true;
         }
         catch
@@ -139,11 +139,11 @@ public class LcdFont
         return false;
     }
 
-    public bool ReadFromStream(MemoryStream name)
+    public bool ReadFromStream(MemoryStream stream)
     {
         try
         {
-            BinaryReader reader = new BinaryReader(name);
+            BinaryReader reader = new BinaryReader(stream);
             reader.BaseStream.Position = 0;
             Version = reader.ReadString();
             for (int i = 0; i < 16; i++)
