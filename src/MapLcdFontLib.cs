@@ -151,13 +151,11 @@ public class LcdFont
                 for (int j = 0; j < 16; j++)
                 {
                     Chars[i, j].User = reader.ReadBoolean();
-                    int x = reader.ReadInt32();
-                    int y = reader.ReadInt32();
-                    Chars[i, j].DubAddr = new Point(x, y);
+                    Chars[i, j].DubAddr = new Point(reader.ReadInt32(), reader.ReadInt32());
                     Chars[i, j].Symbol = reader.ReadChar();
-                    for (x = 0; x < 5; x++)
+                    for (int x = 0; x < 5; x++)
                     {
-                        for (y = 0; y < 8; y++)
+                        for (int y = 0; y < 8; y++)
                         {
                             Chars[i, j].Dots[x, y] = reader.ReadBoolean();
                         }
@@ -193,8 +191,8 @@ public class LcdFont
             FileStream rdFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             MemoryStream mStream = new MemoryStream();
             byte[] bytes = new byte[rdFile.Length];
-            rdFile.Read(bytes, 0, (int)rdFile.Length);
-            mStream.Write(bytes, 0, (int)rdFile.Length);
+            rdFile.Read(bytes, 0, bytes.Length);
+            mStream.Write(bytes, 0, bytes.Length);
             if (ReadFromStream(mStream))
             {
                 rdFile.Close();
