@@ -92,7 +92,7 @@ namespace MapLcdFont
             gr.Dispose();
         }
 
-        private void MapPanelMouseClick(object sender, MouseEventArgs e)
+        private void MapPanelMouseDown(object sender, MouseEventArgs e)
         {
             if (e.X < 18 || e.X > _dx * 16 + 16 || e.Y > _dy * 16 - 1) 
             { 
@@ -164,11 +164,11 @@ namespace MapLcdFont
                 }
                 e.Graphics.DrawRectangle(new Pen(_lcd_font.Chars[_posX, _posY].User ? _colorFocusEdit : _colorFocus),
                     17 + _posX * _dx, _posY * _dy, _dx, _dy);
-                Point doub = _lcd_font.Chars[_posX, _posY].DubAddr;
-                if (doub.X != -1)
+                Point dubAddr = _lcd_font.Chars[_posX, _posY].DubAddr;
+                if (dubAddr.X != -1)
                 {
-                    e.Graphics.DrawRectangle(new Pen(_lcd_font.Chars[doub.X, doub.Y].User ? _colorFocusEdit : _colorFocus),
-                        17 + doub.X * _dx, doub.Y * _dy, _dx, _dy);
+                    e.Graphics.DrawRectangle(new Pen(_lcd_font.Chars[dubAddr.X, dubAddr.Y].User ? _colorFocusEdit : _colorFocus),
+                        17 + dubAddr.X * _dx, dubAddr.Y * _dy, _dx, _dy);
                 }
          
             }
@@ -325,7 +325,7 @@ namespace MapLcdFont
             this.MapPanel.TabIndex = 3;
             this.MapPanel.TabStop = false;
             this.MapPanel.Paint += new System.Windows.Forms.PaintEventHandler(this.MapPanelPaint);
-            this.MapPanel.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MapPanelMouseClick);
+            this.MapPanel.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MapPanelMouseDown);
             // 
             // MapLcdFont
             // 
